@@ -113,7 +113,8 @@ public class Host
                 GameObject panel = canvas.transform.GetChild(i).gameObject;
                 if (!panel.activeInHierarchy) continue;
                 IEnumerable<string> texts = panel.GetComponentsInChildren<Text>().Where(t => t.gameObject.activeInHierarchy && t.text != "").Select(t => t.text);
-                IEnumerable<string> buttons = panel.GetComponentsInChildren<Button>().Where(b => b.gameObject.activeInHierarchy).Select(b => b.name);
+                IEnumerable<string> buttons = panel.GetComponentsInChildren<Button>().Where(b => b.gameObject.activeInHierarchy)
+                    .Select(b => b.name + (b.transform.childCount > 2 && b.transform.GetChild(2).name == "Lock" && b.transform.GetChild(2).gameObject.activeSelf ? " locked" : ""));
                 IEnumerable<string> toggles = panel.GetComponentsInChildren<Toggle>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.name + (t.isOn ? " on" : " off"));
                 if (!texts.Any() && !buttons.Any()) continue;
                 output.WriteLine("panel " + panel.name + ": " + string.Join(" | ", texts) + " [" + string.Join(", ", buttons.Concat(toggles)) + "]");

@@ -64,7 +64,7 @@ public static class Scenes
     static GameObject Make(string name, Transform parent, bool active = true)
     {
         GameObject go = new GameObject(name);
-        go.transform.parent = parent;
+        go.transform.SetParent(parent, false);
         go.SetActive(active);
         return go;
     }
@@ -321,6 +321,9 @@ public static class Scenes
         Switch(pause, "Music", c.MusicSwitch);
         Button(pause, "Restart", c.RestartLevel);
         Button(pause, "Menu", c.GotoMenu);
+        Button(pause, "Rate", c.FinalRate);
+        Button(pause, "MoreGames", c.MoreGames);
+        Button(pause, "Leaderboard", c.ShowLeaderboard);
 
         Transform win = Make("WinMenu", root, false).transform;
         Label(win, "Title", "Level complete!");
@@ -340,9 +343,6 @@ public static class Scenes
         Button(win, "Next", c.NextLevel);
         Button(win, "Restart", c.RestartLevel);
         Button(win, "Menu", c.GotoMenu);
-        Button(win, "Rate", c.FinalRate);
-        Button(win, "MoreGames", c.MoreGames);
-        Button(win, "Leaderboard", c.ShowLeaderboard);
 
         Transform lose = Make("LoseMenu", root, false).transform;
         Label(lose, "Title", "Level failed");

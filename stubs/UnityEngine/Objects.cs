@@ -229,6 +229,12 @@ namespace UnityEngine
             }
         }
 
+        public void SetParent(Transform value, bool worldPositionStays)
+        {
+            if (worldPositionStays) parent = value;
+            else SetParentKeepLocal(value);
+        }
+
         internal void SetParentKeepLocal(Transform value)
         {
             parentTransform?.children.Remove(this);
