@@ -72,11 +72,11 @@ public abstract class GameTest : IDisposable
 
     protected static z_BallPlayer Slot(Transform slot) => slot.GetComponentInChildren<z_BallPlayer>();
 
-    protected void WaitFor(Func<bool> condition, float seconds)
+    protected void WaitFor(Func<bool> condition, float seconds, float step = 0.1f)
     {
-        for (float t = 0; t < seconds && !condition(); t += 0.1f)
+        for (float t = 0; t < seconds && !condition(); t += step)
         {
-            host.Wait(0.1f);
+            host.Wait(step);
         }
         Assert.True(condition(), "not within " + seconds + " s");
     }

@@ -191,7 +191,8 @@ public class LevelTests : GameTest
         Assert.Equal(0, Time.timeScale);
         Run("click AdsGameoverYes", "wait 1.5");
         Assert.Equal(2, Pref("totalKnockback"));
-        Assert.False(Game.gameoverBool);
+        WaitFor(() => Game.gameoverBool, 60);
+        Assert.False(Open("AdsGameover"));
     }
 
     [Fact]
