@@ -27,10 +27,12 @@ public abstract class GameTest : IDisposable
         UnityEngine.Random.InitState(7);
     }
 
+    // A message that throws is logged and the frame goes on, so each test also checks the log.
     public void Dispose()
     {
         Console.SetOut(console);
         File.Delete(PlayerPrefs.FilePath);
+        Assert.Empty(Engine.Exceptions);
     }
 
     // prefs holds saved keys as "Key=value Key=value".
