@@ -105,7 +105,7 @@ public class Host
 
     public void Show()
     {
-        output.WriteLine(string.Format(CultureInfo.InvariantCulture, "scene {0}, time {1:F1} s, time scale {2}", SceneManager.GetActiveScene().name, Time.time, Time.timeScale));
+        output.WriteLine(string.Format(CultureInfo.InvariantCulture, "scene {0}, time {1:F1} s, time scale {2}, camera size {3:F2}", SceneManager.GetActiveScene().name, Time.time, Time.timeScale, Camera.main.orthographicSize));
         foreach (Canvas canvas in Object.FindObjectsOfType<Canvas>())
         {
             for (int i = 0; i < canvas.transform.childCount; i++)
@@ -120,6 +120,10 @@ public class Host
                 output.WriteLine("panel " + panel.name + ": " + string.Join(" | ", texts) + " [" + string.Join(", ", buttons.Concat(toggles)) + "]");
             }
         }
+        foreach (Slider slider in Object.FindObjectsOfType<Slider>())
+        {
+            output.WriteLine("slider " + slider.value + "/" + slider.maxValue + ", " + slider.GetComponentInChildren<Image>().color);
+        }
         output.WriteLine("sound " + string.Join(", ", AkSoundEngine.Switches.Select(s => s.Key + "=" + s.Value).Concat(AkSoundEngine.RtpcValues.Select(r => r.Key + "=" + r.Value))));
         foreach (TextMesh message in Object.FindObjectsOfType<TextMesh>().Where(t => t.name == "Text" && shownMessages.Add(t)))
         {
@@ -131,8 +135,9 @@ public class Host
             foreach (z_Ball ball in manager.balls ?? new List<z_Ball>())
             {
                 Vector3 p = ball.transform.position;
-                output.WriteLine(string.Format(CultureInfo.InvariantCulture, "ball {0} #{1} {2} ({3:F2}, {4:F2}){5}{6}", manager.name, ball.myId, Colour(ball.sphere.GetComponent<Renderer>()),
-                    p.x, p.y, ball.waiting ? " waiting" : "", ball.powerupNum > 0 ? " power-up " + ball.powerupNum : ""));
+                output.WriteLine(string.Format(CultureInfo.InvariantCulture, "ball {0} #{1} {2} ({3:F2}, {4:F2}){5}{6}{7}{8}", manager.name, ball.myId, Colour(ball.sphere.GetComponent<Renderer>()),
+                    p.x, p.y, ball.waiting ? " waiting" : "", ball.powerupNum > 0 ? " power-up " + ball.powerupNum : "",
+                    ball.underBridge ? " under the bridge" : "", ball.transform.localScale.x > 1.005f ? " scale " + ball.transform.localScale.x.ToString("F2", CultureInfo.InvariantCulture) : ""));
             }
         }
         foreach (z_Player player in Object.FindObjectsOfType<z_Player>())
