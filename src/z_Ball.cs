@@ -121,11 +121,12 @@ public class z_Ball : MonoBehaviour
             }
         }
 
-        if (manager.gameManager.sceneName != "Menu" && myId == 0 && manager.gameManager.offerAd && path.currentPoint >= lastPointId - 1)
+        int point = path.currentPoint;
+        if (manager.gameManager.sceneName != "Menu" && myId == 0 && manager.gameManager.offerAd && point >= lastPointId - 1)
         {
             manager.gameManager.AdsGameover();
         }
-        if (path.currentPoint >= lastPointId)
+        if (point >= lastPointId)
         {
             // The level is lost when a ball reaches the gate; the menu's balls only leave there.
             if (manager.gameManager.sceneName != "Menu")
@@ -145,7 +146,7 @@ public class z_Ball : MonoBehaviour
 
         // Drawn below a bridge while under it, and raised as it grows on one.
         Vector3 pos = transform.position;
-        pos.z = path.pathContainer.waypoints[path.currentPoint].position.z + (zOffsetDown ? 1f : 0f) - zOffsetImmediate;
+        pos.z = path.pathContainer.waypoints[point].position.z + (zOffsetDown ? 1f : 0f) - zOffsetImmediate;
         transform.position = pos;
     }
 
