@@ -21,7 +21,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
     }
 
     public class CircleCollider2D : Collider2D
@@ -47,7 +46,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public float distance;
         public Transform transform => collider?.transform;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -71,11 +69,7 @@ namespace UnityEngine
         static IEnumerable<Collider2D> Colliders(int layerMask)
             => parts.OfType<Collider2D>().Where(c => Live(c) && (layerMask & (1 << c.gameObject.layer)) != 0);
 
-        static Vector2 Center(Collider2D c)
-        {
-            Vector3 s = c.transform.lossyScale;
-            return (Vector2)c.transform.position + new Vector2(c.offset.x * s.x, c.offset.y * s.y);
-        }
+        static Vector2 Center(Collider2D c) => c.transform.position;
 
         static float Radius(CircleCollider2D c) => c.radius * Math.Max(Math.Abs(c.transform.lossyScale.x), Math.Abs(c.transform.lossyScale.y));
 
@@ -127,7 +121,7 @@ namespace UnityEngine
             float reach = direction.sqrMagnitude == 0 ? 0 : Math.Min(distance, 1000f);
             for (float s = 0; s <= reach; s += 0.05f)
                 foreach (Collider2D c in Colliders(layerMask))
-                    if (TouchesCircle(c, origin + direction.normalized * s, 1e-4f)) return new RaycastHit2D { collider = c, distance = s };
+                    if (TouchesCircle(c, origin + direction.normalized * s, 1e-4f)) return new RaycastHit2D { collider = c };
             return default;
         }
 
@@ -140,7 +134,7 @@ namespace UnityEngine
             for (float s = 0; s <= distance + step / 2; s += step)
                 foreach (Collider2D c in candidates)
                     if (!hits.Any(h => h.collider == c) && TouchesBox(c, origin + direction.normalized * Math.Min(s, distance), size / 2, angle))
-                        hits.Add(new RaycastHit2D { collider = c, distance = Math.Min(s, distance) });
+                        hits.Add(new RaycastHit2D { collider = c });
             return hits.ToArray();
         }
 
