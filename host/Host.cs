@@ -25,6 +25,11 @@ public class Host
         Screen.SetResolution(width, height, true);
         Scenes.Register();
         Application.quitting += () => Quit = true;
+        if (scene.StartsWith("Level"))
+        {
+            // As the menu's level button does, so the level knows its number.
+            PlayerPrefs.SetInt("CurrentLevel", int.Parse(scene.Substring(5)));
+        }
         SceneManager.LoadScene(scene);
         Engine.Frame();
     }

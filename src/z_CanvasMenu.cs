@@ -28,15 +28,15 @@ public class z_CanvasMenu : MonoBehaviour
     int slide;
     z_Player player;
     /// <summary>
-    /// "Level" holds the highest unlocked level. A missing key reads as 0, which leaves every level
-    /// and every world past the first locked.
+    /// "Level" holds the highest unlocked level. A missing key reads as 1, so a new game has the
+    /// first world and its first level open.
     /// </summary>
     void Start () {
         // player stays null until FindPlayer finishes 0.1 s later. Handlers that pause the player
         // will throw if they are used before then.
         StartCoroutine("FindPlayer");
         lockers = new List<Transform>();
-        lastUnlockedLevel = PlayerPrefs.GetInt("Level");
+        lastUnlockedLevel = PlayerPrefs.GetInt("Level", 1);
         soundContainer = transform.GetChild(0).GetChild(6);
         musicContainer = transform.GetChild(0).GetChild(5);
         decor = transform.GetChild(1).GetComponent<z_MenuDecor>();

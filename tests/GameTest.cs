@@ -38,6 +38,10 @@ public abstract class GameTest : IDisposable
     // prefs holds saved keys as "Key=value Key=value".
     protected void Start(string scene, string prefs = "", int width = 1280, int height = 720)
     {
+        if (host != null)
+        {
+            File.Delete(PlayerPrefs.FilePath);
+        }
         PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
         File.WriteAllText(PlayerPrefs.FilePath, prefs.Replace(' ', '\n'));
         host = new Host(scene, width, height, log);

@@ -13,7 +13,7 @@ public class LevelTests : GameTest
     [Fact]
     public void Job01_LevelStartsAfterItsRunnerInItsWorld()
     {
-        Start("Level35", "Level=35 CurrentLevel=35 hasRated=1");
+        Start("Level35", "Level=35 hasRated=1");
         Assert.Equal(Manager.ferrPath[0].GetVertsRaw().Count, Manager.swsPath.waypoints.Length);
         host.Wait(0.5f);
         Assert.NotNull(GameObject.FindGameObjectWithTag("Runner"));
@@ -96,7 +96,7 @@ public class LevelTests : GameTest
     [Fact]
     public void Job06_BallAtTheGateLosesTheLevel()
     {
-        Start("Level1", "CurrentLevel=1");
+        Start("Level1");
         WaitFor(() => Game.gameoverBool, 120);
         Assert.Contains("[sound] lose", log.ToString());
         Assert.Contains("level fail", GameAnalytics.Events);
@@ -118,7 +118,7 @@ public class LevelTests : GameTest
     [Fact]
     public void Job07_EmptyTrackAfterTheGoalWinsTheLevel()
     {
-        StartChain("Level10", "Level=10 CurrentLevel=10 hasRated=1", 0, 0);
+        StartChain("Level10", "hasRated=1", 0, 0);
         Game.ballGoal = 3;
         AdManager.Instance.Shown.Clear();
         Shoot(Balls[0], 0);
@@ -179,7 +179,7 @@ public class LevelTests : GameTest
     [Fact]
     public void Job10_SecondTryOffersPowerUpsAndAKnockbackAtTheGate()
     {
-        Start("Level1", "CurrentLevel=1");
+        Start("Level1");
         Assert.False(Open("AdsPowerups"));
         Run("click Pause", "click Restart", "wait 0.1");
         Assert.True(Open("AdsPowerups"));
@@ -198,7 +198,7 @@ public class LevelTests : GameTest
     [Fact]
     public void Job11_RatingPromptFromLevelTenAndThePagesOpen()
     {
-        Start("Level10", "CurrentLevel=10");
+        Start("Level10");
         Assert.True(Open("RatePopup"));
         Run("click RatePopupYes");
         Assert.Equal(1, Pref("hasRated"));
@@ -260,7 +260,7 @@ public class LevelTests : GameTest
     [Fact]
     public void Job15_HudShowsTheLevelAndCountsTheScoreUp()
     {
-        StartChain("Level7", "CurrentLevel=7", 0, 0);
+        StartChain("Level7", "", 0, 0);
         Assert.Contains("Lvl 7", Shown());
         Material stripes = Game.canvas.slider.GetComponentsInChildren<Image>()[1].material;
         float offset = stripes.mainTextureOffset.x;

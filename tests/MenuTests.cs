@@ -37,6 +37,9 @@ public class MenuTests : GameTest
     [Fact]
     public void Job17_ChaptersAndLevelsOpenOnlyWhenUnlocked()
     {
+        Start("Menu");
+        Run("wait 0.2", "click Play", "click Chapter1", "click Level1", "wait 0.1");
+        Assert.Contains("Lvl 1", Shown());
         Start("Menu", "Level=15");
         Run("wait 0.2", "click Play", "click Chapter3");
         Assert.True(Open("WorldMap"));

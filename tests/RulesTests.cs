@@ -97,7 +97,7 @@ public class RulesTests : GameTest
     [Fact]
     public void SlowWinGetsNoTimeBonusAndKeepsABetterBestAndTheProgress()
     {
-        StartChain("Level5", "Level=20 CurrentLevel=5 bestScoreLevel5=99999", 0, 0);
+        StartChain("Level5", "Level=20 bestScoreLevel5=99999", 0, 0);
         Game.ballGoal = 3;
         Game.levelTime = 400;
         AdManager.Instance.Shown.Clear();
@@ -118,7 +118,7 @@ public class RulesTests : GameTest
     [Fact]
     public void LastLevelOpensTheCongratulationsWithItsLinks()
     {
-        StartChain("Level100", "Level=100 CurrentLevel=100 hasRated=1", 0, 0);
+        StartChain("Level100", "Level=100 hasRated=1", 0, 0);
         Game.ballGoal = 3;
         Shoot(Balls[0], 0);
         WaitFor(() => Open("WinMenu"), 6);
@@ -137,7 +137,7 @@ public class RulesTests : GameTest
     [Fact]
     public void TriesCountOnALevelAndTheMenuStartsThemOver()
     {
-        Start("Level4", "Level=4 CurrentLevel=4 prevLvl=4 curTry=1");
+        Start("Level4", "Level=4 prevLvl=4 curTry=1");
         Assert.True(Open("AdsPowerups"));
         Run("click AdsPowerupsNo");
         Assert.Equal(10, Game.PowerUpTime.rangeStart);
