@@ -653,7 +653,7 @@ public class z_BallManager : MonoBehaviour
     {
 
         // An electric shot removes every ball in a box cast along the player's aim.
-        RaycastHit2D[] raycastInfos = Physics2D.BoxCastAll(player.transform.position, gameManager.lightningSize, player.transform.rotation.z, player.transform.up, gameManager.lightningDistance, ballMask); // находим шарики как картечка
+        RaycastHit2D[] raycastInfos = Physics2D.BoxCastAll(player.transform.position, gameManager.lightningSize, player.transform.eulerAngles.z, player.transform.up, gameManager.lightningDistance, ballMask); // находим шарики как картечка
         List<z_Ball> possibleDestruction = new List<z_Ball>();
         foreach (RaycastHit2D a in raycastInfos)
         {

@@ -73,6 +73,16 @@ public class LevelTests : GameTest
         Shoot(Balls[1], 0);
         Assert.True(Player.laser.activeSelf);
         Assert.Equal(1, Pref("totalLaser"));
+
+        // The lightning's box turns with the aim: a ball 0.8 from its line, outside the box, stays.
+        StartChain("Level1", "", 0, 1, 2, 3, 0, 1, 2, 3);
+        Run("key T");
+        z_Ball kept = Balls[4];
+        Vector3 to = kept.transform.position - Player.transform.position;
+        Vector3 aim = Player.transform.position + Quaternion.Euler(0, 0, (float)System.Math.Asin(0.8f / to.magnitude) * Mathf.Rad2Deg) * to;
+        host.Tap(aim.x, aim.y);
+        Assert.True(Balls.Count < 8);
+        Assert.Contains(kept, Balls);
     }
 
     [Fact]

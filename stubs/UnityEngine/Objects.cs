@@ -205,6 +205,20 @@ namespace UnityEngine
             set => localRot = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
 
+        // Unity's angles in degrees from 0 to 360, turned about z, then x, then y.
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                Quaternion q = rotation;
+                float x = (float)Math.Asin(Mathf.Clamp(2 * (q.w * q.x - q.y * q.z), -1, 1));
+                float y = Mathf.Atan2(2 * (q.x * q.z + q.w * q.y), 1 - 2 * (q.x * q.x + q.y * q.y));
+                float z = Mathf.Atan2(2 * (q.x * q.y + q.w * q.z), 1 - 2 * (q.x * q.x + q.z * q.z));
+                float Degrees(float radians) => (radians * Mathf.Rad2Deg + 360) % 360;
+                return new Vector3(Degrees(x), Degrees(y), Degrees(z));
+            }
+        }
+
         public Vector3 lossyScale => parentTransform is null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
