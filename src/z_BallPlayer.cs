@@ -76,11 +76,11 @@ public class z_BallPlayer : MonoBehaviour
 				circle.enabled = false;
 				active = false;
 
-			} else {
-				if (other.gameObject.layer == protectionLayer) {
-					circle.enabled = false;
-					active = false;
-				}
+			}
+		} else {
+			if (active && other.gameObject.layer == protectionLayer) {
+				circle.enabled = false;
+				active = false;
 			}
 		}
 	}

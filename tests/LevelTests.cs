@@ -41,6 +41,14 @@ public class LevelTests : GameTest
         Assert.Contains(Object.FindObjectsOfType<TextMesh>(), t => t.text == "+30");
         Assert.Equal(1, Slot(Player.firstPosition).myType);
         Assert.Equal(1, Slot(Player.secondPosition).myType);
+
+        // A protection collider in the shot's way stops it.
+        StartChain("Level1", "", 0, 0, 1, 1);
+        GameObject wall = new GameObject("Wall") { layer = LayerMask.NameToLayer("Protection") };
+        wall.AddComponent<BoxCollider2D>().size = new Vector2(20, 0.5f);
+        wall.transform.position = new Vector3(0, 1, 0);
+        Shoot(Balls[1], 0);
+        Assert.Equal(new[] { 0, 0, 1, 1 }, Types);
     }
 
     [Fact]
