@@ -1126,10 +1126,7 @@ public class z_BallManager : MonoBehaviour
 
         curZBall.moving = balls[ballId].moving; // moving шарика = с предыдуший шариком в списке для корректного хождения по пути
 
-        if (balls[ballId].moving < 0)
-        {
-            curNegativeMoving = true;
-        }
+        curNegativeMoving = balls[ballId].moving < 0;
 
         if (!curInFront) // добавляем курсовой шарик в пути, элементарно, но нужно в общем списке и с определенной скоростью и позицией
         {

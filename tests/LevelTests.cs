@@ -64,6 +64,16 @@ public class LevelTests : GameTest
         Assert.Equal(1, Game.chainCombo);
         Assert.Equal(70, Game.score);
         Assert.True(Balls[0].moving < 0);
+
+        // A shot at the front while the chain goes back, then one inside it once it goes on: the
+        // front part eases forward and is not pushed at once.
+        StartChain("Level1", "", 0, 1, 2, 3, 0, 1, 2, 3);
+        Run("key E");
+        Shoot(Balls[0], 2);
+        WaitFor(() => Balls.All(b => b.moving == 0), 3);
+        Shoot(Balls[5], 3, 0);
+        WaitFor(() => Balls.Count == 10, 1, 1f / 60);
+        Assert.True(Balls[0].moving > 0);
     }
 
     [Fact]
