@@ -1476,7 +1476,11 @@ public class z_BallManager : MonoBehaviour
                         gameManager.PowerUpExplode(a.transform.position, possibleDestruction);
                         // An explosion power-up hands everything to PowerUpExplode and leaves
                         // before scoring and removal here. That call gets the run list as combo
-                        // balls, and it is PowerUpExplode that reactivates the player.
+                        // balls, and it is PowerUpExplode that reactivates the player. The magnet
+                        // flags and the check delay are reset as at the end of the check.
+                        magnetCombo = false;
+                        magnetComboCheck = false;
+                        curBallCheckTime = defaultBallCheckTime;
                         yield break;
                     }
                     else if (a.powerupNum == 5)
