@@ -147,9 +147,9 @@ public class z_CanvasGameplay : MonoBehaviour
         }
 
 
-        // From level 10 on, every scene load tries the rating prompt; RateUs returns early once
-        // the player has agreed to rate.
-        if (curLvl >= 10)
+        // From level 10 on, every scene load that opens neither the guide nor the power-up offer
+        // tries the rating prompt; RateUs returns early once the player has agreed to rate.
+        if (curLvl >= 10 && !guideContainer.gameObject.activeSelf && !adsPowerupsContainer.gameObject.activeSelf)
         {
         	RateUs();
         }
