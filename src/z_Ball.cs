@@ -64,7 +64,7 @@ public class z_Ball : MonoBehaviour
     /// <summary>
     /// 1 laser, 2 slowdown, 3 knockback, 4 explosion, 5 electric.
     /// </summary>
-    public void GiverPowerUp(int num)
+    public void GivePowerUp(int num)
     {
         powerupNum = num;
         sprs[1].sprite = powerupSprites[num - 1];

@@ -290,7 +290,7 @@ public class z_BallManager : MonoBehaviour
             {
                 // The power-up id comes from 1..5; Random.Range with ints leaves out the upper
                 // bound 6.
-                a.GiverPowerUp(Random.Range(1, 6)); // выкидываем рандомный бонусный шарик
+                a.GivePowerUp(Random.Range(1, 6)); // выкидываем рандомный бонусный шарик
                 StartCoroutine("GivePowerUp", false);
             }
             else

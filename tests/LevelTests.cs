@@ -87,7 +87,7 @@ public class LevelTests : GameTest
         Assert.True(ball.sprs[1].enabled);
 
         StartChain("Level1", "", 0, 0, 0, 1);
-        Balls[1].GiverPowerUp(1);
+        Balls[1].GivePowerUp(1);
         Shoot(Balls[1], 0);
         Assert.True(Player.laser.activeSelf);
         Assert.Equal(1, Pref("totalLaser"));

@@ -61,7 +61,7 @@ public class RulesTests : GameTest
         Game.triggerRainbowChance = powerUp == 0 ? 1 : 0;
         if (powerUp > 0)
         {
-            Balls[4].GiverPowerUp(powerUp);
+            Balls[4].GivePowerUp(powerUp);
         }
         Shoot(Balls[2], 0);
         switch (powerUp)
