@@ -570,16 +570,16 @@ public class z_BallManager : MonoBehaviour
         {
             // Combo score: 10 per ball plus 100, plus 10 for each combo level above 3. Example: 5
             // balls at combo 4 gives 50 + 100 + 10 = 160.
-            int dasss = possibleDestruction.Count * 10 + 100 + 10 * (gameManager.playerCombo - 3);
-            Message(pos, "+" + dasss, Color.red); // добавление очков
+            int points = possibleDestruction.Count * 10 + 100 + 10 * (gameManager.playerCombo - 3);
+            Message(pos, "+" + points, Color.red); // добавление очков
             Message(pos + new Vector3(0, -0.7f, 0), "Combo x " + gameManager.playerCombo, Color.red); // добавление комбо
-            gameManager.IncreaseScore(dasss); // добавление очков
+            gameManager.IncreaseScore(points); // добавление очков
         }
         else
         {
-            int dasss = possibleDestruction.Count * 10;
-            Message(pos, "+" + dasss, Color.red);
-            gameManager.IncreaseScore(dasss); // добавление очков
+            int points = possibleDestruction.Count * 10;
+            Message(pos, "+" + points, Color.red);
+            gameManager.IncreaseScore(points); // добавление очков
         }
 
         // Power-ups are fired while balls[a.myId] still points at the right ball, that is before
@@ -713,16 +713,16 @@ public class z_BallManager : MonoBehaviour
 
             if (gameManager.playerCombo >= 3) // если совершил комбо
             {
-                int dasss = possibleDestruction.Count * 10 + 100 + 10 * (gameManager.playerCombo - 3);
-                Message(balls[middle].transform.position, "+" + dasss, balls[middle].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
+                int points = possibleDestruction.Count * 10 + 100 + 10 * (gameManager.playerCombo - 3);
+                Message(balls[middle].transform.position, "+" + points, balls[middle].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
                 Message(balls[middle].transform.position + new Vector3(0, -0.7f, 0), "Combo x " + gameManager.playerCombo, balls[middle].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
-                gameManager.IncreaseScore(dasss);
+                gameManager.IncreaseScore(points);
             }
             else
             {
-                int dasss = possibleDestruction.Count * 10;
-                Message(balls[middle].transform.position, "+" + dasss, balls[middle].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
-                gameManager.IncreaseScore(dasss);
+                int points = possibleDestruction.Count * 10;
+                Message(balls[middle].transform.position, "+" + points, balls[middle].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
+                gameManager.IncreaseScore(points);
             }
 
             foreach (z_Ball a in possibleDestruction)
@@ -1271,35 +1271,35 @@ public class z_BallManager : MonoBehaviour
             // If the new ball doesn't make a run of three on either side, the player combo is
             // reset. A missing neighbour counts as a match, so shots at the ends don't reset it.
             int myId = curZBall.myId;
-            bool palka1 = false, palka2 = false, palka3 = false, palka4 = false;
+            bool sameAhead1 = false, sameAhead2 = false, sameBehind1 = false, sameBehind2 = false;
             if(myId>=1)
             {
                 if (balls[myId].myType == balls[myId - 1].myType)
-                    palka1 = true;
+                    sameAhead1 = true;
             }
-            else palka1 = true;
+            else sameAhead1 = true;
 
             if (myId >= 2)
             {
                 if (balls[myId].myType == balls[myId - 2].myType)
-                    palka2 = true;
+                    sameAhead2 = true;
             }
-            else palka2 = true;
+            else sameAhead2 = true;
 
             if (myId <= balls.Count-2)
             {
                 if (balls[myId].myType == balls[myId+1].myType)
-                    palka3 = true;
+                    sameBehind1 = true;
             }
-            else palka3 = true;
+            else sameBehind1 = true;
 
             if (myId <= balls.Count - 3)
             {
                 if (balls[myId].myType == balls[myId + 2].myType)
-                    palka4 = true;
+                    sameBehind2 = true;
             }
-            else palka4 = true;
-            if ((palka1 && palka2) || (palka3 && palka4)){ }
+            else sameBehind2 = true;
+            if ((sameAhead1 && sameAhead2) || (sameBehind1 && sameBehind2)){ }
             else gameManager.playerCombo = 0;
 
             curNeedMagnetCheck = false;
@@ -1500,30 +1500,30 @@ public class z_BallManager : MonoBehaviour
                 {
                     // Chain score: 10 per ball plus 100 for each chain level above 1. Example: 3
                     // balls at chain 3 gives 30 + 200 = 230.
-                    int ultracool = possibleDestruction.Count * 10 + (gameManager.chainCombo-1) * 100;
-                    Message(balls[checkedNum].transform.position, "+" + ultracool, balls[checkedNum].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
+                    int points = possibleDestruction.Count * 10 + (gameManager.chainCombo-1) * 100;
+                    Message(balls[checkedNum].transform.position, "+" + points, balls[checkedNum].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
                     Message(balls[checkedNum].transform.position + new Vector3(0, -0.7f, 0), "Chain combo x " + gameManager.chainCombo, balls[checkedNum].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
-                    gameManager.IncreaseScore(ultracool);
+                    gameManager.IncreaseScore(points);
                 }
                 else
                 {
-                    int ultracool = possibleDestruction.Count * 10;
-                    Message(balls[checkedNum].transform.position, "+" + ultracool, balls[checkedNum].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
-                    gameManager.IncreaseScore(ultracool);
+                    int points = possibleDestruction.Count * 10;
+                    Message(balls[checkedNum].transform.position, "+" + points, balls[checkedNum].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
+                    gameManager.IncreaseScore(points);
                 }
             }
             else if (gameManager.playerCombo >= 3) // если комбо считается
             {
-                int ultracool = possibleDestruction.Count * 10 + 100 + 10 * (gameManager.playerCombo - 3);
-                Message(balls[checkedNum].transform.position, "+" + ultracool, balls[checkedNum].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
+                int points = possibleDestruction.Count * 10 + 100 + 10 * (gameManager.playerCombo - 3);
+                Message(balls[checkedNum].transform.position, "+" + points, balls[checkedNum].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
                 Message(balls[checkedNum].transform.position + new Vector3(0, -0.7f, 0), "Combo x " + gameManager.playerCombo, balls[checkedNum].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
-                gameManager.IncreaseScore(ultracool);
+                gameManager.IncreaseScore(points);
             }
             else
             {
-                int ultracool = possibleDestruction.Count * 10;
-                Message(balls[checkedNum].transform.position, "+" + ultracool, balls[checkedNum].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
-                gameManager.IncreaseScore(ultracool);
+                int points = possibleDestruction.Count * 10;
+                Message(balls[checkedNum].transform.position, "+" + points, balls[checkedNum].transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color);
+                gameManager.IncreaseScore(points);
             }
 
 
