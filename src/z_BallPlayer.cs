@@ -54,7 +54,7 @@ public class z_BallPlayer : MonoBehaviour
 			z_Ball ball = other.GetComponent<z_Ball> ();
 			if (ball.activeCollider) {
 
-				bool philOfCollision;
+				bool front;
 
 				// The angle is measured against the target ball's right axis. Under 90 degrees
 				// means the shot sits on that axis's positive side, and that side is passed to
@@ -62,13 +62,13 @@ public class z_BallPlayer : MonoBehaviour
 				Vector2	direction = transform.position - other.transform.position;
 				float angle = Vector2.Angle (direction, other.transform.right);
 				if (angle < 90) {
-					philOfCollision = true;
+					front = true;
 				} else {
-					philOfCollision = false;
+					front = false;
 				}
 
 				lerpTarget = ball.transform;
-				ball.BallCollide (myType, this, philOfCollision);
+				ball.BallCollide (myType, this, front);
 
 				// Stopping and clearing active keeps later trigger frames from colliding the same
 				// shot twice.

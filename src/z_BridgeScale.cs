@@ -54,8 +54,8 @@ public class z_BridgeScale : MonoBehaviour
 		}
 		Transform[] allTransArray = allTrans.ToArray ();
 
-		firstPointId = GetClosestEnemy (allTransArray, point1).GetComponent<z_PointId> ().pointId;
-		secondPointId = GetClosestEnemy (allTransArray, point2).GetComponent<z_PointId> ().pointId; 
+		firstPointId = GetClosestPoint (allTransArray, point1).GetComponent<z_PointId> ().pointId;
+		secondPointId = GetClosestPoint (allTransArray, point2).GetComponent<z_PointId> ().pointId; 
 
 		splMov.GoToWaypoint (firstPointId);
 		firstPointPos = splMov.tween.fullPosition;
@@ -111,12 +111,12 @@ public class z_BridgeScale : MonoBehaviour
 	/// <summary>
 	/// Returns null for an empty array. On ties the earliest entry wins.
 	/// </summary>
-	Transform GetClosestEnemy (Transform[] enemies, Transform searchStart)
+	Transform GetClosestPoint (Transform[] points, Transform searchStart)
 	{
 		Transform bestTarget = null;
 		float closestDistanceSqr = Mathf.Infinity;
 		Vector3 currentPosition = searchStart.position;
-		foreach (Transform potentialTarget in enemies) {
+		foreach (Transform potentialTarget in points) {
 			Vector3 directionToTarget = potentialTarget.position - currentPosition;
 			float dSqrToTarget = directionToTarget.sqrMagnitude;
 			if (dSqrToTarget < closestDistanceSqr) {

@@ -10,13 +10,13 @@ public class z_CameraGameplay : MonoBehaviour
 		int height = Screen.height;
 		
 		
-		float bimodal = (float)width / (float)height;
+		float aspect = (float)width / (float)height;
 		float camSize = 1.777f;
 		
 		// The ratio is at least 1 only for screens as narrow as 16:9 or narrower. For 4:3 it is
 		// 1.777/1.333 ≈ 1.33, so the size is ≈ 8. Wider screens keep the camera's set size.
-		if (camSize / bimodal >= 1) {
-			float camSizeValue = (camSize / bimodal) * 6;
+		if (camSize / aspect >= 1) {
+			float camSizeValue = (camSize / aspect) * 6;
 			GetComponent<Camera> ().orthographicSize = camSizeValue;
 		}
 	}

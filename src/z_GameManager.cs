@@ -90,7 +90,7 @@ public class z_GameManager : MonoBehaviour
     public float levelTime;
     public bool countTime;
     int dangerMusicPlaying;
-    bool dangetDebug;
+    bool dangerDebug;
     [HideInInspector]
     public string sceneName;
     z_CanvasBackground background;
