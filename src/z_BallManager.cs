@@ -119,7 +119,6 @@ public class z_BallManager : MonoBehaviour
         // A temporary mover runs the spline at speed 1 and jumps to the last waypoint, so its
         // tween position there is the path length in tween units.
         GameObject d = new GameObject();
-        d.AddComponent<splineMove>();
         var measure =  d.AddComponent<splineMove>();
 
         measure.pathContainer = swsPath;

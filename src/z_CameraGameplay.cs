@@ -10,7 +10,7 @@ public class z_CameraGameplay : MonoBehaviour
 		int height = Screen.height;
 		
 		
-		float aspect = (float)width / (float)height;
+		float aspect = (float)width / height;
 		float camSize = 1.777f;
 		
 		// The ratio is at least 1 only for screens as narrow as 16:9 or narrower. For 4:3 it is

@@ -363,7 +363,7 @@ public class z_CanvasGameplay : MonoBehaviour
 			// ShowLeaderboard uses the same curLvl - 1 index.
 			if (curLvl < 41)
 			{
-				CyneVik.Utils.GpGames.ReportLeaderboardScore(curLvl-1, ((int)currentBest));
+				CyneVik.Utils.GpGames.ReportLeaderboardScore(curLvl-1, currentBest);
 			}
         }
 		
