@@ -753,11 +753,11 @@ public class z_BallManager : MonoBehaviour
 
             foreach (z_Ball a in possibleDestruction)
             {
-                GameObject explode4 = ObjectPool.instance.GetObjectForType("ExplodeForBall", true);
-                explode4.transform.position = a.transform.position;
-                Color clr2 = a.sphere.GetComponent<Renderer>().sharedMaterial.color;
-                explode4.GetComponent<ParticleSystem>().startColor = clr2;
-                explode4.transform.GetChild(1).GetComponent<ParticleSystem>().startColor = clr2;
+                GameObject explode = ObjectPool.instance.GetObjectForType("ExplodeForBall", true);
+                explode.transform.position = a.transform.position;
+                Color clr = a.sphere.GetComponent<Renderer>().sharedMaterial.color;
+                explode.GetComponent<ParticleSystem>().startColor = clr;
+                explode.transform.GetChild(1).GetComponent<ParticleSystem>().startColor = clr;
 
                 balls.Remove(a);
                 ObjectPool.instance.PoolObject(a.gameObject);
@@ -1531,11 +1531,11 @@ public class z_BallManager : MonoBehaviour
             {
                 if (a != null)
                 {
-                    GameObject explode3 = ObjectPool.instance.GetObjectForType("ExplodeForBall", true);
-                    explode3.transform.position = a.transform.position;
+                    GameObject explode = ObjectPool.instance.GetObjectForType("ExplodeForBall", true);
+                    explode.transform.position = a.transform.position;
                     Color clr = a.sphere.GetComponent<Renderer>().sharedMaterial.color;
-                    explode3.GetComponent<ParticleSystem>().startColor = clr;
-                    explode3.transform.GetChild(1).GetComponent<ParticleSystem>().startColor = clr;
+                    explode.GetComponent<ParticleSystem>().startColor = clr;
+                    explode.transform.GetChild(1).GetComponent<ParticleSystem>().startColor = clr;
 
                     balls.Remove(a);
                     ObjectPool.instance.PoolObject(a.gameObject);

@@ -174,14 +174,14 @@ public class z_CanvasGameplay : MonoBehaviour
 		{
 			// Steps at most 6 points per frame toward scoreTarget and left-pads to five digits,
 			// e.g. 42 shows as "00042"; values of five or more digits get no padding.
-			string newString = Mathf.MoveTowards(intScore, scoreTarget, 6).ToString();
-			string newString2 = String.Empty;
-			for (int a = 0; a < 5 - newString.Length; a++)
+			string digits = Mathf.MoveTowards(intScore, scoreTarget, 6).ToString();
+			string padding = String.Empty;
+			for (int a = 0; a < 5 - digits.Length; a++)
 			{
-				newString2 += "0";
+				padding += "0";
 			}
 			
-			score.text = newString2 + newString;
+			score.text = padding + digits;
 		}
 	}
 
@@ -327,7 +327,7 @@ public class z_CanvasGameplay : MonoBehaviour
 			secPlaceholder = string.Empty;
 		}
 	
-		string goodText = minPlaceholder + minutes + ":" + secPlaceholder + Mathf.Floor(seconds).ToString();
+		string timeText = minPlaceholder + minutes + ":" + secPlaceholder + Mathf.Floor(seconds).ToString();
 
 		int intTime = (int)Mathf.Floor(gameManager.levelTime);
 		Color timeColor = Color.green;
@@ -344,7 +344,7 @@ public class z_CanvasGameplay : MonoBehaviour
 		endScore += timeBonus;
 
 
-		scoreContainer.GetChild(2).GetChild(1).GetComponent<Text>().text = goodText;
+		scoreContainer.GetChild(2).GetChild(1).GetComponent<Text>().text = timeText;
 		scoreContainer.GetChild(3).GetChild(1).GetComponent<Text>().text = "3000 - " + (intTime*10).ToString() + " = " + (timeBonus);
 		scoreContainer.GetChild(3).GetChild(0).GetComponent<Text>().color = timeColor;
 		scoreContainer.GetChild(3).GetChild(1).GetComponent<Text>().color = timeColor;
@@ -437,36 +437,36 @@ public class z_CanvasGameplay : MonoBehaviour
 			CyneVik.Utils.GpGames.UnlockAchievement(4);
 		}
 
-		int cc = PlayerPrefs.GetInt("totalBalls");
-		if(cc >= 20000)
+		int balls = PlayerPrefs.GetInt("totalBalls");
+		if(balls >= 20000)
 		{
 			CyneVik.Utils.GpGames.UnlockAchievement(15);
 		}
-		if(cc >= 10000)
+		if(balls >= 10000)
 		{
 			CyneVik.Utils.GpGames.UnlockAchievement(14);
 		}
-		if(cc >= 5000)
+		if(balls >= 5000)
 		{
 			CyneVik.Utils.GpGames.UnlockAchievement(13);
 		}
-		if(cc >= 3000)
+		if(balls >= 3000)
 		{
 			CyneVik.Utils.GpGames.UnlockAchievement(12);
 		}
-		if(cc >= 2000)
+		if(balls >= 2000)
 		{
 			CyneVik.Utils.GpGames.UnlockAchievement(11);
 		}
-		if(cc >= 1000)
+		if(balls >= 1000)
 		{
 			CyneVik.Utils.GpGames.UnlockAchievement(10);
 		}
-		if(cc >= 500)
+		if(balls >= 500)
 		{
 			CyneVik.Utils.GpGames.UnlockAchievement(9);
 		}
-		if(cc >= 200)
+		if(balls >= 200)
 		{
 			CyneVik.Utils.GpGames.UnlockAchievement(8);
 		}
